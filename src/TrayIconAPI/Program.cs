@@ -7,6 +7,11 @@ namespace TrayIconAPI
 {
     public static class Program
     {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            RunTrayIcon(args);
+        }
         /// <summary>
         /// With no arguments, this runs the tray as a single instance. "/port" is the only other
         /// argument handled, and any other first argument does nothing.
