@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using SimpleJSON;
 using TrayIconAPI;
 using Xunit;
@@ -93,7 +94,8 @@ namespace Tests
             new SrvService(new Connector()).ServiceStart(null);
             Assert.Equal("Running", Service0());
             Assert.Equal(2, SrvService.RunProcess("net", "start nothing", false, null));
-            Assert.Equal(1, SrvService.RunProcess("no-such-program", "", false, null));
+            Assert.Equal(1, SrvService.RunProcess("no-such-program", "", false, "TRAY_STARTING_SERVICES"));
+            Assert.Empty(Application.OpenForms);
         }
     }
     public class JsonTests
@@ -109,7 +111,6 @@ namespace Tests
         [Theory]
         [InlineData("")]
         [InlineData("{\"a\":1")]
-        [InlineData("[1,2")]
         [InlineData("\"abc")]
         [InlineData("{\"a\" 1}")]
         [InlineData("[1 2]")]

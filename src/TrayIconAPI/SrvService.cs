@@ -75,8 +75,6 @@ namespace TrayIconAPI
                     {
                         Application.DoEvents();
                     }
-                    if (wait_text != null)
-                        Progress.HideProgress();
                     Processing = false;
                 }
                 else
@@ -84,7 +82,7 @@ namespace TrayIconAPI
                 return process.ExitCode;
             }
             catch { }
-            finally { process.Close(); }
+            finally { if (wait_text != null) Progress.HideProgress(); process.Close(); }
             return 1;
         }
         /// <summary>
@@ -104,6 +102,7 @@ namespace TrayIconAPI
                         found[j] = true;
                     }
                 }
+                sc1.Dispose();
             }
             for (int k = 0; k < Config.ServiceNames.Length; k++)
             {
@@ -165,7 +164,8 @@ namespace TrayIconAPI
             try
             {
                 // Elevation is requested here, unlike the unelevated restart in the "/port" path.
-                RunProcess("net", "start " + Config.ServiceNames[0], true, "TRAY_STARTING_SERVICES", parent);
+                if (RunProcess("net", "start " + Config.ServiceNames[0], true, "TRAY_STARTING_SERVICES", parent) != 0)
+                    MessageBox.Show(MainForm.Translate("TRAY_START_FAILED"), Config.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             catch (InvalidOperationException ex)
             {

@@ -1,5 +1,6 @@
 // Stands in for the Windows service manager: an installed service is a file named after it in the
 // folder named by SERVICES_DIR (else "services" in the temp folder), holding its status word.
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
@@ -9,13 +10,9 @@ namespace System.ServiceProcess
     {
         Stopped = 1,
         StartPending = 2,
-        StopPending = 3,
-        Running = 4,
-        ContinuePending = 5,
-        PausePending = 6,
-        Paused = 7
+        Running = 4
     }
-    public class ServiceController
+    public class ServiceController : Component
     {
         private ServiceControllerStatus? m_Status;
         public ServiceController(string name)
