@@ -75,7 +75,7 @@ namespace TrayIconAPI
             // few values.
             if (cmdl == null) return new string[] { "" };
             int idx = 0;
-            bool begin_arg_done = false;
+            bool arg_done = false;
             List<string> lst = new List<string>();
             CmdLineStatus st = CmdLineStatus.WaitNextArg;
             StringBuilder sb = null;
@@ -88,7 +88,7 @@ namespace TrayIconAPI
                         if (c != ' ' && c != '\t')
                         {
                             sb = new StringBuilder();
-                            if (c == '\"') st = CmdLineStatus.ReadingArgMark;
+                            if (c == '\"') st = CmdLineStatus.ReadingQuotedArg;
                             else
                             {
                                 st = CmdLineStatus.ReadingArg;
@@ -96,25 +96,25 @@ namespace TrayIconAPI
                             }
                         }
                         break;
-                    case CmdLineStatus.ReadingArgMark:
+                    case CmdLineStatus.ReadingQuotedArg:
                         // A closing quote ends the token, and the space after it is then skipped
                         // while waiting for the next token.
-                        if (c == '\"') begin_arg_done = true;
+                        if (c == '\"') arg_done = true;
                         else sb.Append(c);
                         break;
                     case CmdLineStatus.ReadingArg:
                         // Only a space ends an unquoted token, so a tab stays inside it.
-                        if (c == ' ') begin_arg_done = true;
+                        if (c == ' ') arg_done = true;
                         else sb.Append(c);
                         break;
                 }
-                if (begin_arg_done)
+                if (arg_done)
                 {
                     if (one_arg) return new string[] { cmdl.Substring(i + 1) };
                     if (idx >= 2) lst.Add(sb.ToString());
                     else idx++;
                     st = CmdLineStatus.WaitNextArg;
-                    begin_arg_done = false;
+                    arg_done = false;
                 }
             }
             // A token still open at the end of the line is kept only when it is non-empty.
@@ -127,7 +127,7 @@ namespace TrayIconAPI
         private enum CmdLineStatus
         {
             WaitNextArg,
-            ReadingArgMark,
+            ReadingQuotedArg,
             ReadingArg
         }
     }
