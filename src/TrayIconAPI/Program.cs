@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Net;
 using System.Text;
 
 namespace TrayIconAPI
@@ -47,7 +47,7 @@ namespace TrayIconAPI
                         return;
                     }
                     // int.Parse accepts a leading sign, so "-1" parses and is rejected only here.
-                    if (port < 0 || port > 65535)
+                    if (port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
                     {
                         Environment.ExitCode = 1;
                         return;
