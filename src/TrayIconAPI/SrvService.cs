@@ -68,7 +68,7 @@ namespace TrayIconAPI
                 // With a wait text or do_events, this polls every 30 ms and pumps window messages
                 // so the form and progress stay responsive, and Processing is true meanwhile.
                 // Otherwise the call blocks until the program exits.
-                if (wait_text != null | do_events)
+                if (wait_text != null || do_events)
                 {
                     Processing = true;
                     while (!process.WaitForExit(30))
@@ -93,16 +93,16 @@ namespace TrayIconAPI
         {
             ServiceController[] controllers = ServiceController.GetServices();
             bool[] found = new bool[Config.ServiceNames.Length];
-            foreach (ServiceController sc1 in controllers)
+            foreach (ServiceController sc in controllers)
             {
                 for (int j = 0; j < Config.ServiceNames.Length; j++)
                 {
-                    if (sc1.ServiceName.Equals(Config.ServiceNames[j]))
+                    if (sc.ServiceName.Equals(Config.ServiceNames[j]))
                     {
                         found[j] = true;
                     }
                 }
-                sc1.Dispose();
+                sc.Dispose();
             }
             for (int k = 0; k < Config.ServiceNames.Length; k++)
             {
