@@ -20,8 +20,7 @@ namespace TrayIconAPI
             try
             {
                 string[] lines = File.ReadAllLines(file);
-                int end;
-                int idx = FindKey(lines, section, key, out end);
+                int idx = FindKey(lines, section, key, out _);
                 return idx < 0 ? null : lines[idx].Substring(lines[idx].IndexOf('=') + 1).Trim();
             }
             catch
